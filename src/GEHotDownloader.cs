@@ -294,7 +294,7 @@ public class GEHotDownloader : MonoBehaviour
         //不需要更新
         if (_needUpdatePackageTotal == 0)
         {
-            _listener.UpdateState(ERROR_SAVEL_FINLE_INFO);
+            _listener.UpdateState(STATE_NOT_NEWFILE);
             _listener.DownLoaderProgress(1, 1);
             _listener.Finish();
 
