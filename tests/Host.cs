@@ -51,7 +51,6 @@ public static class Host
         start.RedirectStandardOutput = true;
         start.RedirectStandardError = true;
         Process server = Process.Start(start);
-        server.ErrorDataReceived += (sender, e) => { };
         server.BeginErrorReadLine();
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.StandardOutput.ReadLine());
         return server;
