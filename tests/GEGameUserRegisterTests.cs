@@ -1,5 +1,3 @@
-using System.Diagnostics;
-
 using UnityEngine;
 
 using Xunit;
@@ -10,8 +8,7 @@ public class GEGameUserRegisterTests
     public void RegistersOnceAndSavesTheUserInfo()
     {
         Host.NewData();
-        Process server = Host.StartServer(Host.Root, "1.0.0");
-        try
+        Host.WithServer(Host.Root, "1.0.0", () =>
         {
             GEGameUserRegister register = new GEGameUserRegister();
             register.Init("official", "1.0.0", "imei-1");
@@ -25,29 +22,20 @@ public class GEGameUserRegisterTests
             again.LoadData();
             Assert.False(again.IsNewRegister);
             Assert.Equal(saved, PlayerPrefs.GetString(GEGameUserRegister.BXUSER_RMS_NAME, string.Empty));
-        }
-        finally
-        {
-            server.Kill();
-        }
+        });
     }
 
     [Fact]
     public void AFailAnswerOrNoAnswerSavesNothing()
     {
         Host.NewData();
-        Process server = Host.StartServer(Host.Root, "1.0.0");
-        try
+        Host.WithServer(Host.Root, "1.0.0", () =>
         {
             GEGameUserRegister register = new GEGameUserRegister();
             register.Init("official", "1.0.0", "");
             register.LoadData();
             Assert.Equal("", PlayerPrefs.GetString(GEGameUserRegister.BXUSER_RMS_NAME, ""));
-        }
-        finally
-        {
-            server.Kill();
-        }
+        });
 
         Host.NoServer();
         GEGameUserRegister unanswered = new GEGameUserRegister();

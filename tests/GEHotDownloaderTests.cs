@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 
 using UnityEngine;
@@ -37,8 +36,7 @@ public class GEHotDownloaderTests
     {
         string data = Host.NewData();
         Host.WriteConfig(Path.Combine(Application.streamingAssetsPath, "AssetBundlePackage", "a00_config.dat"), "A", "1", "B", "1");
-        Process server = Host.StartServer(Served(data, "A", "1", "B", "2", "C", "1"), "2.0.0");
-        try
+        Host.WithServer(Served(data, "A", "1", "B", "2", "C", "1"), "2.0.0", () =>
         {
             string log = RunUpdateScene();
             Assert.Equal("official", GEGameUserRegister.Instance.ChannelId);
@@ -54,42 +52,28 @@ public class GEHotDownloaderTests
             log = RunUpdateScene();
             Assert.Equal("Inlet", Application.loadedLevelName);
             Assert.DoesNotContain("download progress", log);
-        }
-        finally
-        {
-            server.Kill();
-        }
+        });
 
         // a new version whose files are all here already
-        server = Host.StartServer(Path.Combine(data, "served"), "3.0.0");
-        try
+        Host.WithServer(Path.Combine(data, "served"), "3.0.0", () =>
         {
             string log = RunUpdateScene();
             Assert.Contains("update state " + GEHotDownloader.STATE_NOT_NEWFILE, log);
             Assert.Equal("Inlet", Application.loadedLevelName);
-        }
-        finally
-        {
-            server.Kill();
-        }
+        });
     }
 
     [Fact]
     public void AMissingPackageOrNoServerFails()
     {
         string data = Host.NewData();
-        Process server = Host.StartServer(Served(data, "A", "1", "D", "1"), "2.0.0");
-        try
+        Host.WithServer(Served(data, "A", "1", "D", "1"), "2.0.0", () =>
         {
             string log = RunUpdateScene();
             Assert.Contains("update state " + GEHotDownloader.ERROR_DOWNFILE, log);
             Assert.Contains("update failed", log);
             Assert.Null(Application.loadedLevelName);
-        }
-        finally
-        {
-            server.Kill();
-        }
+        });
 
         Host.NoServer();
         Assert.Contains("update failed", RunUpdateScene());

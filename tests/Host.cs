@@ -39,9 +39,9 @@ public static class Host
     }
 
     /// <summary>
-    /// Starts the game server stand-in on a free port and sends the project's HTTP through it.
+    /// Runs the action with the game server stand-in on a free port, the project's HTTP sent through it.
     /// </summary>
-    public static Process StartServer(string served, string version)
+    public static void WithServer(string served, string version, Action action)
     {
         ProcessStartInfo start = new ProcessStartInfo("python3");
         start.ArgumentList.Add(Path.Combine(Root, "stubs", "server.py"));
@@ -53,7 +53,14 @@ public static class Host
         Process server = Process.Start(start);
         server.BeginErrorReadLine();
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.StandardOutput.ReadLine());
-        return server;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            server.Kill();
+        }
     }
 
     /// <summary>
