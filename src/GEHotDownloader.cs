@@ -124,6 +124,8 @@ public class GEHotDownloader : MonoBehaviour
 	
 	private bool _isLoaded = false;
 	
+	private bool _isLoadFileError = false;
+	
 	public GEHotUpdateListener Listener
 	{
 		set
@@ -275,6 +277,11 @@ public class GEHotDownloader : MonoBehaviour
         _listener.UpdateState(STATE_DOWNFILE_INFO);
         yield return StartCoroutine(LoadSFileInfo(false, _newSFileList,_newArtSFileList));
 
+        if (_isLoadFileError)
+        {
+            _listener.Fail();
+            yield break;
+        }
 
         _packageTotal = _newSFileList.Count;
         List<SFile> needDownloadSFileList = new List<SFile>();
@@ -490,6 +497,7 @@ public class GEHotDownloader : MonoBehaviour
     public IEnumerator LoadFile(string path, List<SFile> sFileList)
     {
     	Debug.Log("LoadFile="+ path);
+        _isLoadFileError = false;
         if (sFileList == null)
         {
             sFileList = new List<SFile>();
@@ -506,6 +514,7 @@ public class GEHotDownloader : MonoBehaviour
         {
             Debug.LogError(www.error);
             _listener.UpdateState(ERROR_LOADFINLE_INFO);
+            _isLoadFileError = true;
             yield break;
         }
 
@@ -518,6 +527,7 @@ public class GEHotDownloader : MonoBehaviour
         {
             Debug.LogError(ex1.Message);
             _listener.UpdateState(ERROR_LOADFINLE_INFO);
+            _isLoadFileError = true;
             yield break;
         }
 
@@ -531,6 +541,7 @@ public class GEHotDownloader : MonoBehaviour
         {
             Debug.LogError("Load Xml error :" + ex1.ToString());
             _listener.UpdateState(ERROR_LOADFINLE_INFO);
+            _isLoadFileError = true;
             yield break;
         }
 

@@ -48,6 +48,8 @@ public class GEInlet : MonoBehaviour
 		AssetBundle bundle = effectwww.assetBundle;
 		TextAsset asset = bundle.Load(_gameDllName, typeof(TextAsset)) as TextAsset;
 		_assembly = Assembly.Load(asset.bytes);
+		bundle.Unload(false);
+		effectwww.Dispose();
 		
 		 
 		LoadScriptOkToScene();

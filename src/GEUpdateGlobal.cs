@@ -24,7 +24,7 @@ public class GEUpdateGlobal
     {
         get
         {
-            string root = string.Empty;
+            string root = Application.streamingAssetsPath.Contains("://") ? string.Empty : "file://";
             return root;
         }
     }

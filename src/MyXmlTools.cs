@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using UnityEngine;
@@ -81,7 +82,7 @@ public class MyXmlTools
             return -1;
         }
         float v = 0;
-        float.TryParse(val, out v);
+        float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
         return v;
     }
 
@@ -146,7 +147,7 @@ public class MyXmlTools
         for (int i = 0; i < values.Length; i++)
         {
             float v = 0;
-            float.TryParse(values[i], out v);
+            float.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out v);
             valueArray[i] = v;
 
         }
@@ -212,7 +213,7 @@ public class MyXmlTools
         string val = string.Empty;
         for (int i = 0; i < valList.Count; i++)
         {
-            val += valList[i].ToString();
+            val += Convert.ToString(valList[i], CultureInfo.InvariantCulture);
             if (i < valList.Count - 1)
             {
                 val += ",";
@@ -245,7 +246,7 @@ public class MyXmlTools
         string val = string.Empty;
         for (int i = 0; i < valList.Count; i++)
         {
-            val += valList[i].ToString();
+            val += Convert.ToString(valList[i], CultureInfo.InvariantCulture);
             if (i < valList.Count - 1)
             {
                 val += ",";
@@ -318,7 +319,7 @@ public class MyXmlTools
             return -1;
         }
         float v = 0;
-        float.TryParse(val, out v);
+        float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
         return v;
     }
 
@@ -381,7 +382,7 @@ public class MyXmlTools
         for (int i = 0; i < values.Length; i++)
         {
             float v = 0;
-            float.TryParse(values[i], out v);
+            float.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out v);
             valueArray[i] = v;
 
         }

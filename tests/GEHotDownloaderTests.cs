@@ -64,7 +64,7 @@ public class GEHotDownloaderTests
     }
 
     [Fact]
-    public void AMissingPackageOrNoServerFails()
+    public void AMissingPackageOrConfigOrNoServerFails()
     {
         string data = Host.NewData();
         Host.WithServer(Served(data, "A", "1", "D", "1"), "2.0.0", () =>
@@ -72,6 +72,13 @@ public class GEHotDownloaderTests
             string log = RunUpdateScene();
             Assert.Contains("update state " + GEHotDownloader.ERROR_DOWNFILE, log);
             Assert.Contains("update failed", log);
+            Assert.Null(Application.loadedLevelName);
+        });
+
+        // no a00_config.dat on the server
+        Host.WithServer(data, "2.0.0", () =>
+        {
+            Assert.Contains("update failed", RunUpdateScene());
             Assert.Null(Application.loadedLevelName);
         });
 

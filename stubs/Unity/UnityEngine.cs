@@ -255,9 +255,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Fetches at once: http:// through HttpClient (which honours http_proxy), file:// and plain paths from disk.
+    /// Fetches at once: http:// through HttpClient (which honours http_proxy), file:// from disk; a plain path is an error, as in Unity.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         private byte[] _bytes = new byte[0];
 
@@ -282,9 +282,13 @@ namespace UnityEngine
                         _bytes = data.ToArray();
                     }
                 }
+                else if (url.StartsWith("file://"))
+                {
+                    _bytes = File.ReadAllBytes(new Uri(url).LocalPath);
+                }
                 else
                 {
-                    _bytes = File.ReadAllBytes(url.StartsWith("file://") ? new Uri(url).LocalPath : url);
+                    _error = "unsupported URL " + url;
                 }
             }
             catch (Exception e)
@@ -316,6 +320,11 @@ namespace UnityEngine
                 return _error == null ? new AssetBundle(_bytes) : null;
             }
         }
+
+        public void Dispose()
+        {
+            _bytes = null;
+        }
     }
 
     /// <summary>
@@ -345,6 +354,11 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            _data = null;
         }
     }
 
