@@ -474,7 +474,6 @@ public class GEHotDownloader : MonoBehaviour
             } else {
                 string assetsPath = Application.streamingAssetsPath;
                 string localArtPath = string.Format(GEUpdateGlobal.LOCAL_STREAMING_PATH_ROOT + "{0}/{1}", assetsPath,  "AssetBundlePackage/" + ART_CONFIG_FINE_NAME);
-                fileExist = File.Exists(localArtPath);
                 yield return StartCoroutine(LoadSFileInfo(localArtPath,artSFileList));
             }
         }

@@ -62,7 +62,6 @@ public class GEInlet : MonoBehaviour
     
     public static System.Type GetClass(string name)
     {
-       System.Type dt = _assembly.GetType(name);
-    	return dt;
+    	return _assembly.GetType(name);
     }
 }

@@ -15,8 +15,7 @@ public class GEUpdateGlobal
     {
         get
         {
-            string root = "file://";
-            return root;
+            return "file://";
         }
     }
 
@@ -24,8 +23,7 @@ public class GEUpdateGlobal
     {
         get
         {
-            string root = Application.streamingAssetsPath.Contains("://") ? string.Empty : "file://";
-            return root;
+            return Application.streamingAssetsPath.Contains("://") ? string.Empty : "file://";
         }
     }
 }

@@ -53,12 +53,7 @@ public class MyXmlTools
             return null;
         }
 
-        string val = node.Value;
-        if (string.IsNullOrEmpty(val))
-        {
-            return val;
-        }
-        return val;
+        return node.Value;
     }
 
 
@@ -295,8 +290,7 @@ public class MyXmlTools
             return null;
         }
 
-        string val = node.InnerText;
-        return val;
+        return node.InnerText;
     }
 
     /// <summary>
