@@ -42,14 +42,14 @@ public class GEInlet : MonoBehaviour
              bundlePath = string.Format(GEUpdateGlobal.LOCAL_STREAMING_PATH_ROOT + "{0}/{1}.bytes", assetsPath,  "AssetBundlePackage/gsexportbytes");
 		}
 		
-		WWW effectwww = new WWW(bundlePath);
-		yield return effectwww;
+		WWW bundlewww = new WWW(bundlePath);
+		yield return bundlewww;
 		
-		AssetBundle bundle = effectwww.assetBundle;
+		AssetBundle bundle = bundlewww.assetBundle;
 		TextAsset asset = bundle.Load(_gameDllName, typeof(TextAsset)) as TextAsset;
 		_assembly = Assembly.Load(asset.bytes);
 		bundle.Unload(false);
-		effectwww.Dispose();
+		bundlewww.Dispose();
 		
 		 
 		LoadScriptOkToScene();
