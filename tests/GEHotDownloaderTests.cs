@@ -35,7 +35,7 @@ public class GEHotDownloaderTests
     public void DownloadsTheChangedPackagesThenFinishes()
     {
         string data = Host.NewData();
-        Host.WriteConfig(Path.Combine(Application.streamingAssetsPath, "AssetBundlePackage", "a00_config.dat"), "A", "1", "B", "1");
+        Host.WriteConfig(Path.Combine(Application.streamingAssetsPath, "AssetBundlePackage", GEHotDownloader.ART_CONFIG_FINE_NAME), "A", "1", "B", "1");
         Host.WithServer(Served(data, "A", "1", "B", "2", "C", "1"), "2.0.0", () =>
         {
             string log = RunUpdateScene();
